@@ -66,6 +66,9 @@ public class MainGame : MonoBehaviour {
 	const int FIRE_PLAYER = 3;
 	const int HIT_ENEMY = 4;
 	const int LOSE_SIEGE = 6;
+	public static class STATE {
+		public const int ENEMY_EXPLODE = HIT_ENEMY, ENEMY_FLY = LOSE_SIEGE, ENEMY_INDI_ATTACK = 9;
+	}
 	public static int state = 0;
 
 
