@@ -128,4 +128,156 @@ public class JobTests {
 		}
 		Assert.InRange(marks.Count, 2, 8);
 	}
+
+	[Fact]
+	public void EnemiesCloseInFireDiveAndBreakTheDefenceLine() {
+		MainGame game = Play.StartGame();
+		Play.Until(() => MainGame.isEnemyAllBuilt, 60);
+		GameObject alien = GameObject.FindGameObjectsWithTag("ALIEN").Last();
+		var shots = new HashSet<GameObject>();
+		Play.Until(() => { shots.UnionWith(GameObject.FindGameObjectsWithTag("BULLET2")); return alien.transform.position.z < 18.1f; }, 8);
+		Play.Until(() => GameObject.FindGameObjectWithTag("MovingEnemy") != null, 30);
+		Assert.NotEmpty(shots);
+		alien.transform.position += new Vector3(0, 0, 3 - alien.transform.position.z);
+		Play.Do("wait 0.1");
+		Assert.True(Play.Shown("GUI \"Emergency!! Aliens close to the Defence line\""));
+		Assert.True((int)Play.Get(game, "fighterCnt") > 0);
+		alien.transform.position += new Vector3(0, 0, -5);
+		Play.Do("wait 3");
+		Assert.True(Play.Shown("lbl_message \"Defence Broken\""));
+		Assert.True(MainGame.isGameOver);
+		Assert.True(GameObject.Find("lbl_score") != null);
+	}
+
+	[Fact]
+	public void LosingFightersLaunchesSparesUntilTheThirdLossEndsTheGame() {
+		MainGame game = Play.StartGame();
+		Play.Do("wait 2");
+		Play.Shoot(Play.Ship.transform.position, enemyShot: true);
+		Play.Do("wait 0.1");
+		Assert.Equal(-17, Play.Ship.transform.position.z);
+		Assert.NotNull(GameObject.Find("Explosion03c(Clone)"));
+		Assert.Equal("Fighter Down", Play.Label("lbl_message"));
+		Play.Do("wait 3.5");
+		Assert.True(Vector3.Distance(Vector3.zero, Play.Ship.transform.position) < 0.2f);
+		Assert.Equal(new[] { true, false, false }, game.fighterIcon.Select(i => i.activeSelf));
+		Play.Shoot(Play.Ship.transform.position, enemyShot: true);
+		Play.Do("wait 3.5");
+		Assert.False(game.fighterIcon[0].activeSelf);
+		Assert.False(MainGame.isGameOver);
+		Play.Shoot(Play.Ship.transform.position, enemyShot: true);
+		Play.Do("wait 1");
+		Assert.True(MainGame.isGameOver);
+		Assert.True(game.resultUI.activeSelf);
+	}
+
+	[Fact]
+	public void ResultPanelShowsScoreBestShotsKillsAndHitPercent() {
+		MainGame game = Play.StartGame();
+		Play.Do("wait 3");
+		GameObject alien = null;
+		Play.Until(() => (alien = GameObject.FindGameObjectWithTag("ALIEN")) != null, 30);
+		Play.Shoot(alien.transform.position);
+		Play.Do("wait 1");
+		for (int i = 0; i < 3; i++) {
+			Play.Shoot(Play.Ship.transform.position, enemyShot: true);
+			Play.Do("wait 3.5");
+		}
+		int kills = int.Parse(Play.Label("lbl_aliensKilled"));
+		Assert.True(kills > 0);
+		Assert.Equal((MainGame.score.ToString(), MainGame.score.ToString(), MainGame.fireCnt.ToString(), kills * 100 / MainGame.fireCnt + "%"),
+			(Play.Label("lbl_score"), Play.Label("lbl_highScore"), Play.Label("lbl_shotsTaken"), Play.Label("lbl_percentHit")));
+		Assert.Equal(MainGame.score, PlayerPrefs.GetInt("BESTSCORE"));
+	}
+
+	[Fact]
+	public void ClearedStageShowsAnAdAndTheNextStage() {
+		Play.StartGame();
+		Play.ClearWave();
+		Play.Do("wait 1");
+		Assert.True(Play.Shown("lbl_message \"Enemies cleared.\""));
+		Play.Do("wait 2");
+		Assert.Equal(2, Play.screen.ToString().Split("Chartboost showInterstitial").Length - 1);
+		Play.Do("wait 1");
+		Assert.True(Play.Shown("lbl_message \"Stage 2\""));
+		Assert.NotEmpty(Play.Enemies());
+		Assert.False(MainGame.isBonusStage);
+	}
+
+	[Fact]
+	public void BonusStageFliesFourWavesAndEndsOnATimer() {
+		MainGame game = Play.StartGame();
+		Play.Set(game, "stage", 2);
+		Play.ClearWave();
+		Play.Do("wait 4");
+		Renderer background = GameObject.Find("background").GetComponent<Renderer>();
+		Assert.Equal("space-03", background.material.mainTexture.name);
+		Assert.False(game.stars.activeSelf);
+		Assert.True(Play.Shown("lbl_message \"Bonus Stage 3\""));
+		int score = MainGame.score, shots = MainGame.fireCnt;
+		var waves = new HashSet<string>();
+		bool enemyFire = false;
+		Play.Do("hold RightArrow 1", "wait 0.1");
+		Assert.Equal(5, Play.Ship.transform.position.x);
+		Play.Until(() => {
+			waves.UnionWith(Play.Enemies().Select(e => e.name));
+			enemyFire |= GameObject.FindGameObjectWithTag("BULLET2") != null;
+			return waves.Count == 2;
+		}, 20);
+		Play.Shoot(Play.Enemies()[0].transform.position);
+		Play.Do("wait 0.6");
+		Assert.True(MainGame.score > score);
+		Assert.Equal(0, (MainGame.score - score) % 400);
+		Play.Until(() => Play.Shown("Stage closed."), 50);
+		Assert.False(enemyFire);
+		Assert.Equal(shots, MainGame.fireCnt);
+		Play.Do("wait 3.1");
+		Assert.True(Play.Shown("lbl_message \"Stage 4\""));
+		Assert.Equal("bg_black", background.material.mainTexture.name);
+		Assert.True(game.stars.activeSelf);
+	}
+
+	[Fact]
+	public void ResultButtonsPlayAgainAndEscapeGoesBackToTheTitle() {
+		MainGame game = Play.StartGame();
+		Play.Do("wait 1");
+		for (int i = 0; i < 3; i++) {
+			Play.Shoot(Play.Ship.transform.position, enemyShot: true);
+			Play.Do("wait 3.5");
+		}
+		Play.Do("click PressLeaderBoard", "click PressMoreGames", "click PressPlayAgain", "wait 2");
+		Assert.True(Play.Shown("GUI \"Under Construction\"") && Play.Shown("Chartboost showMoreApps"));
+		Assert.Equal(2, Play.screen.ToString().Split("lbl_message \"Stage 1\"").Length - 1);
+		Assert.False(game.resultUI.activeSelf);
+		Assert.Equal((1, 2, 0), ((int)Play.Get(game, "stage"), (int)Play.Get(game, "fighterCnt"), MainGame.score));
+		Assert.Equal(new[] { true, true, false }, game.fighterIcon.Select(i => i.activeSelf));
+		Play.Do("hold Escape 0.1");
+		Assert.Equal("Cover", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void SceneryOrbitsScrollsAndClearsMissedShots() {
+		Play.StartGame();
+		Transform earth = GameObject.Find("Earth").transform, mars = GameObject.Find("Mars").transform, star = GameObject.Find("starField2").transform;
+		Vector3 earthAt = earth.position, marsAt = mars.position;
+		Renderer blinking = GameObject.Find("starField1").GetComponent<Renderer>();
+		star.position = new Vector3(0, -54.95f, 55);
+		Play.Do("wait 0.05");
+		Assert.Equal(28, star.position.y, 0);
+		bool lit = blinking.enabled;
+		float y = star.position.y;
+		Play.Do("wait 0.11");
+		Assert.NotEqual(lit, blinking.enabled);
+		Assert.Equal(y - 7 * 4 / 60f, star.position.y, 2);
+		foreach (var (planet, at) in new[] { (earth, earthAt), (mars, marsAt) }) {
+			Assert.Equal(at.magnitude, planet.position.magnitude, 2);
+			Assert.True(Vector3.Distance(at, planet.position) > 1);
+			Assert.NotEqual(Quaternion.identity, planet.rotation);
+		}
+		Rigidbody shot = Play.Shoot(new Vector3(30, 30, 50)), enemyShot = Play.Shoot(new Vector3(30, 30, -15), enemyShot: true);
+		shot.velocity = Vector3.forward * 50;
+		enemyShot.velocity = Vector3.back * 32;
+		Play.Do("wait 0.5");
+		Assert.True(shot == null && enemyShot == null);
+	}
 }
