@@ -125,11 +125,11 @@ namespace UnityEngine {
 
 		// Runs a coroutine up to its next yield: null or a number waits a frame, WaitForSeconds its time.
 		internal static void Resume(Routine r) {
+			if (!routines.Contains(r)) routines.Add(r);
 			if (!r.body.MoveNext()) {
 				routines.Remove(r);
 				return;
 			}
-			if (!routines.Contains(r)) routines.Add(r);
 			r.nextFrame = frame + 1;
 			r.until = r.body.Current is WaitForSeconds w ? Time.time + w.seconds : 0;
 		}
