@@ -2,8 +2,6 @@
 // the prefabs that the scripts ask for (blank boxes where the art would be), reads typed commands,
 // one a line, feeds them in as input and steps the frames.
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 

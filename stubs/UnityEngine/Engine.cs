@@ -72,7 +72,7 @@ namespace UnityEngine {
 			List<MonoBehaviour> pending;
 			while ((pending = Scripts().Where(b => !b.started).ToList()).Count > 0)
 				foreach (MonoBehaviour b in pending) { b.started = true; Call(b, "Start"); }
-			List<MonoBehaviour> scripts = Scripts().ToList();
+			List<MonoBehaviour> scripts = Scripts();
 			CallAll(scripts, "FixedUpdate");
 			Physics();
 			CallAll(scripts, "Update");
@@ -102,7 +102,7 @@ namespace UnityEngine {
 
 		static bool Alive(MonoBehaviour b) { return !b.destroyed && b.gameObject.activeInHierarchy; }
 
-		static IEnumerable<MonoBehaviour> Scripts() {
+		static List<MonoBehaviour> Scripts() {
 			return Live().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
 		}
 

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's platform services: Input, Screen, Application, Resources,
 // PlayerPrefs and the immediate-mode GUI. The host sets the input, the screen and the platform.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine {
 
