@@ -179,10 +179,7 @@ public class JobTests {
 		Play.Until(() => (alien = GameObject.FindGameObjectWithTag("ALIEN")) != null, 30);
 		Play.Shoot(alien.transform.position);
 		Play.Do("wait 1");
-		for (int i = 0; i < 3; i++) {
-			Play.Shoot(Play.Ship.transform.position, enemyShot: true);
-			Play.Do("wait 3.5");
-		}
+		Play.LoseAllFighters();
 		int kills = int.Parse(Play.Label("lbl_aliensKilled"));
 		Assert.True(kills > 0);
 		Assert.Equal((MainGame.score.ToString(), MainGame.score.ToString(), MainGame.fireCnt.ToString(), kills * 100 / MainGame.fireCnt + "%"),
@@ -241,10 +238,7 @@ public class JobTests {
 	public void ResultButtonsPlayAgainAndEscapeGoesBackToTheTitle() {
 		MainGame game = Play.StartGame();
 		Play.Do("wait 1");
-		for (int i = 0; i < 3; i++) {
-			Play.Shoot(Play.Ship.transform.position, enemyShot: true);
-			Play.Do("wait 3.5");
-		}
+		Play.LoseAllFighters();
 		Play.Do("click PressLeaderBoard", "click PressMoreGames", "click PressPlayAgain", "wait 2");
 		Assert.True(Play.Shown("GUI \"Under Construction\"") && Play.Shown("Chartboost showMoreApps"));
 		Assert.Equal(2, Play.screen.ToString().Split("lbl_message \"Stage 1\"").Length - 1);

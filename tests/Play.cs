@@ -54,6 +54,14 @@ static class Play {
 		return (Rigidbody)UnityEngine.Object.Instantiate(bullet, at, Quaternion.identity);
 	}
 
+	// An enemy shot on the ship three times, each after the spare has flown in.
+	public static void LoseAllFighters() {
+		for (int i = 0; i < 3; i++) {
+			Shoot(Ship.transform.position, enemyShot: true);
+			Do("wait 3.5");
+		}
+	}
+
 	// Waits for the whole wave, then shoots every enemy at once.
 	public static void ClearWave() {
 		Until(() => MainGame.isEnemyAllBuilt, 60);

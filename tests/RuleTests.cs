@@ -36,10 +36,7 @@ public class RuleTests {
 		Play.Start();
 		PlayerPrefs.SetInt("BESTSCORE", 99999);
 		Play.Do("click PressStart", "wait 1");
-		for (int i = 0; i < 3; i++) {
-			Play.Shoot(Play.Ship.transform.position, enemyShot: true);
-			Play.Do("wait 3.5");
-		}
+		Play.LoseAllFighters();
 		Assert.Equal("99999", Play.Label("lbl_highScore"));
 		Assert.Equal(99999, PlayerPrefs.GetInt("BESTSCORE"));
 	}

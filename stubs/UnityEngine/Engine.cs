@@ -78,7 +78,7 @@ namespace UnityEngine {
 			CallAll(scripts, "Update");
 			foreach (Routine r in routines.ToList())
 				if (!Alive(r.owner)) routines.Remove(r);
-				else if (routines.Contains(r) && frame >= r.nextFrame && Time.time + 1e-4 >= r.until) Resume(r);
+				else if (frame >= r.nextFrame && Time.time + 1e-4 >= r.until) Resume(r);
 			CallAll(scripts, "LateUpdate");
 			labels.Clear();
 			CallAll(scripts, "OnGUI");
@@ -91,7 +91,6 @@ namespace UnityEngine {
 			foreach (GameObject g in doomed.ToList()) Kill(g);
 			doomed.Clear();
 			objects.RemoveAll(g => g.destroyed);
-			routines.RemoveAll(r => r.owner.destroyed);
 			frame++;
 			if (levelToLoad != null) {
 				string name = levelToLoad;
@@ -111,13 +110,13 @@ namespace UnityEngine {
 				if (Alive(b)) Call(b, method);
 		}
 
-		internal static void Call(MonoBehaviour b, string method, params object[] args) {
+		internal static void Call(MonoBehaviour b, string method, object arg = null) {
 			var key = (b.GetType(), method);
 			if (!methods.TryGetValue(key, out MethodInfo m))
 				methods[key] = m = b.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			if (m == null) return;
 			try {
-				m.Invoke(b, m.GetParameters().Length == 0 ? null : args);
+				m.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { arg });
 			} catch (TargetInvocationException e) {
 				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
 			}
@@ -150,14 +149,9 @@ namespace UnityEngine {
 			touching = now;
 			foreach (var (a, b) in entered)
 				if (!doomed.Contains(a.gameObject) && !doomed.Contains(b.gameObject)) {
-					Trigger(a, b);
-					Trigger(b, a);
+					a.gameObject.SendMessage("OnTriggerEnter", b);
+					b.gameObject.SendMessage("OnTriggerEnter", a);
 				}
-		}
-
-		static void Trigger(Collider self, Collider other) {
-			foreach (MonoBehaviour b in self.gameObject.components.OfType<MonoBehaviour>().ToList())
-				if (Alive(b)) Call(b, "OnTriggerEnter", other);
 		}
 
 		static bool Overlap(BoxCollider a, BoxCollider b) {

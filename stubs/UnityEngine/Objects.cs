@@ -95,9 +95,9 @@ namespace UnityEngine {
 		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
 
 		// Calls the method on every script of this object that has it.
-		public void SendMessage(string methodName) {
+		public void SendMessage(string methodName, object value = null) {
 			foreach (MonoBehaviour b in components.OfType<MonoBehaviour>().ToList())
-				Engine.Call(b, methodName);
+				Engine.Call(b, methodName, value);
 		}
 
 		public static GameObject Find(string name) { return Engine.Live().FirstOrDefault(g => g.name == name); }
