@@ -957,6 +957,11 @@ public class MainGame : MonoBehaviour {
 	//-----Play again button -----
 	void PressPlayAgain ()
 	{
+		// The last run's coroutines stop first, so its builders that still wait spawn nothing into
+		// the new run; the notes they would have cleared are cleared here.
+		StopAllCoroutines();
+		isLeaderboardPressed = false;
+		isEnemyClose = false;
 		Chartboost.CBBinding.showInterstitial (null);
 		resultUI.SetActive(false);
 		// Stage, score and fighters are reset before FighterLaunch and GetReady, because both read

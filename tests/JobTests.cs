@@ -245,6 +245,10 @@ public class JobTests {
 		Assert.False(game.resultUI.activeSelf);
 		Assert.Equal((1, 2, 0), ((int)Play.Get(game, "stage"), (int)Play.Get(game, "fighterCnt"), MainGame.score));
 		Assert.Equal(new[] { true, true, false }, game.fighterIcon.Select(i => i.activeSelf));
+		// The last run's builders, still waiting when it ended, add nothing to the new wave.
+		var seen = new HashSet<GameObject>();
+		for (int i = 0; i < 27 * 60; i++, Engine.Step()) seen.UnionWith(Play.Enemies());
+		Assert.Equal(32, seen.Count);
 		Play.Do("hold Escape 0.1");
 		Assert.Equal("Cover", Application.loadedLevelName);
 	}

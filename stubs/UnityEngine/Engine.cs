@@ -26,7 +26,7 @@ namespace UnityEngine {
 		internal static string levelToLoad;
 		internal static Dictionary<Rect, string> labels = new Dictionary<Rect, string>();
 		static Dictionary<Rect, string> labelsBefore = new Dictionary<Rect, string>();
-		static List<Routine> routines = new List<Routine>();
+		internal static List<Routine> routines = new List<Routine>();
 		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		static int frame;
@@ -78,7 +78,7 @@ namespace UnityEngine {
 			CallAll(scripts, "Update");
 			foreach (Routine r in routines.ToList())
 				if (!Alive(r.owner)) routines.Remove(r);
-				else if (frame >= r.nextFrame && Time.time + 1e-4 >= r.until) Resume(r);
+				else if (routines.Contains(r) && frame >= r.nextFrame && Time.time + 1e-4 >= r.until) Resume(r);
 			CallAll(scripts, "LateUpdate");
 			labels.Clear();
 			CallAll(scripts, "OnGUI");

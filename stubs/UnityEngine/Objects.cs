@@ -170,6 +170,8 @@ namespace UnityEngine {
 		// Runs the coroutine at once up to its first yield; the engine resumes it after that.
 		public void StartCoroutine(IEnumerator routine) { Engine.Resume(new Engine.Routine { owner = this, body = routine }); }
 
+		public void StopAllCoroutines() { Engine.routines.RemoveAll(r => r.owner == this); }
+
 		internal override Component CopyFor(GameObject owner) {
 			var copy = (MonoBehaviour)base.CopyFor(owner);
 			copy.started = false;
