@@ -195,13 +195,17 @@ public class MainGame : MonoBehaviour {
 	//----- enemy hit -----
 	IEnumerator EraseHitEnemy() {
 		// State is reset first so Update does not start this coroutine again on the next frame.
-		// isHitEnemyDeleting then guards the 0.5 s flame delay.
+		// isHitEnemyDeleting is held only while the hit's tag and position are taken, so a hit in a
+		// later frame starts its own coroutine during the 0.5 s flame delay and keeps its own values.
 		state = IN_BATTLE;
 
 		audio.PlayOneShot (enemyExplodes);
 
 		isHitEnemyDeleting = true;
-		GameObject mFlame = Instantiate (flame, hitEnemyPos, Quaternion.identity) as GameObject;
+		string enemyTag = hitEnemyTag;
+		Vector3 enemyPos = hitEnemyPos;
+		GameObject mFlame = Instantiate (flame, enemyPos, Quaternion.identity) as GameObject;
+		isHitEnemyDeleting = false;
 		yield return new WaitForSeconds (0.5f);
 		Destroy (mFlame);
 
@@ -215,9 +219,9 @@ public class MainGame : MonoBehaviour {
 		// ALIEN and 200 for anything else.
 		if (isBonusStage == true)	points = 400;
 		else {
-			if(hitEnemyTag == "MovingEnemy")
+			if(enemyTag == "MovingEnemy")
 				points = 300;
-			else if (hitEnemyTag == "ALIEN")
+			else if (enemyTag == "ALIEN")
 				points = 100;
 			else 
 				points = 200;
@@ -227,16 +231,14 @@ public class MainGame : MonoBehaviour {
 		// Random.Range with ints excludes the upper bound, so the points popup shows on about half
 		// of the hits.
 		if(Random.Range(0,2) == 0)
-			StartCoroutine(ShowPoints(points));
-		isHitEnemyDeleting = false;
+			StartCoroutine(ShowPoints(points, enemyPos));
 	}
 
 	//--- point mark -----
-	IEnumerator ShowPoints(int points) {
+	IEnumerator ShowPoints(int points, Vector3 pos) {
 		// The prefab name is built from the point value, such as num_100 or num_400, so every
 		// value that can be awarded needs a matching prefab.
 		GameObject pointMark = Instantiate (Resources.Load("Prefabs/num_" + points)) as GameObject;
-		Vector3 pos = hitEnemyPos;
 		pos.y += 0.5f;
 		pointMark.transform.position = pos;
 		yield return new WaitForSeconds (1.0f);

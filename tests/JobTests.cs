@@ -107,7 +107,7 @@ public class JobTests {
 
 	[Fact]
 	public void ShotEnemyExplodesAndScores() {
-		Play.StartGame();
+		MainGame game = Play.StartGame();
 		GameObject alien = null;
 		Play.Until(() => (alien = GameObject.FindGameObjectWithTag("ALIEN")) != null, 30);
 		int score = MainGame.score;
@@ -119,6 +119,16 @@ public class JobTests {
 		Assert.Null(GameObject.Find("Explosion03c(Clone)"));
 		Assert.Equal(score + 100, MainGame.score);
 		Assert.True(Play.Shown("GUI \"" + MainGame.score + "\""));
+		// Hits 0.1 s apart each count, and each scores by its own tag.
+		Play.Until(() => Play.Enemies().Length >= 3, 30);
+		GameObject[] hit = Play.Enemies().Take(3).ToArray();
+		int points = MainGame.score + hit.Sum(e => e.tag == "ALIEN" ? 100 : 200), kills = (int)Play.Get(game, "deadEnemyCnt") + 3;
+		foreach (GameObject enemy in hit) {
+			Play.Shoot(enemy.transform.position);
+			Play.Do("wait 0.1");
+		}
+		Play.Do("wait 0.6");
+		Assert.Equal((points, kills), (MainGame.score, (int)Play.Get(game, "deadEnemyCnt")));
 		var marks = new HashSet<GameObject>();
 		for (int i = 0; i < 10; i++) {
 			Play.Until(() => Play.Enemies().Any(), 30);
