@@ -144,9 +144,9 @@ public class MainGame : MonoBehaviour {
 				if (deadEnemyCnt > enemyCnt13) {
 					isStageEnding = true;
 				}
-				// This is a second way to win: no tagged enemies are left, even if the kill count
-				// lags behind.
-				if (cnt <= 0) {
+				// This is a second way to win: the whole wave is built and no tagged enemies are
+				// left, even if the kill count lags behind.
+				if (cnt <= 0 && isEnemyAllBuilt) {
 					StartCoroutine(GameOverWin());
 				}
 			}

@@ -200,6 +200,11 @@ public class JobTests {
 	[Fact]
 	public void ClearedStageShowsAnAdAndTheNextStage() {
 		Play.StartGame();
+		// The first group, shot down before the next one is built, does not clear the stage.
+		Play.Do("wait 5");
+		foreach (GameObject enemy in Play.Enemies()) Play.Shoot(enemy.transform.position);
+		Play.Do("wait 1");
+		Assert.False(Play.Shown("Enemies cleared."));
 		Play.ClearWave();
 		Play.Do("wait 1");
 		Assert.True(Play.Shown("lbl_message \"Enemies cleared.\""));
