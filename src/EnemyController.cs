@@ -23,12 +23,14 @@ public class EnemyController : MonoBehaviour
 	private bool isMoving;
     private bool isOptionChanged1;
     private bool isOptionChanged2;
+    private string ownTag;
 
     void Start ()
     {
 		// The int overload excludes the upper bound, so the first shot interval is 5 to 9 seconds.
 		interval	= Random.Range(5, 10);
         sTimer = Time.time;
+        ownTag = transform.tag;
 	}
 
 	void Update ()
@@ -123,7 +125,8 @@ public class EnemyController : MonoBehaviour
 		isIndiAttacking = true;
 
 		// The retag means the LateUpdate checks, which look for ENEMY or ALIEN, no longer apply to
-		// this enemy while it dives.
+		// this enemy while it dives; the tag it started with comes back when it reappears, even
+		// after a second dive that began during the first.
 		transform.tag = "MovingEnemy";
 		
 		// With the ship at z <= -3 no dive takes place, and the attack flag stays set, so
@@ -155,6 +158,7 @@ public class EnemyController : MonoBehaviour
 					newPos.y = posY;
 
 					transform.position = newPos;
+					transform.tag = ownTag;
 					isIndiAttacking = false;
 					break;
 				}

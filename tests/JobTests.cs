@@ -148,6 +148,11 @@ public class JobTests {
 		Play.Until(() => { shots.UnionWith(GameObject.FindGameObjectsWithTag("BULLET2")); return alien.transform.position.z < 18.1f; }, 8);
 		Play.Until(() => GameObject.FindGameObjectWithTag("MovingEnemy") != null, 30);
 		Assert.NotEmpty(shots);
+		// The diver, out of the ship's way and back at z = 22, has its own tag again.
+		GameObject diver = GameObject.FindGameObjectWithTag("MovingEnemy");
+		Play.Do("hold UpArrow 0.5");
+		Play.Until(() => diver.transform.position.z > 21, 5);
+		Assert.Equal(diver.name == "alien(Clone)" ? "ALIEN" : "ENEMY", diver.tag);
 		alien.transform.position += new Vector3(0, 0, 3 - alien.transform.position.z);
 		Play.Do("wait 0.1");
 		Assert.True(Play.Shown("GUI \"Emergency!! Aliens close to the Defence line\""));
