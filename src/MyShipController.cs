@@ -63,10 +63,11 @@ public class MyShipController : MonoBehaviour {
 		if(Input.touchCount > 0)
 		{
 				// touchBegin is set only on Began, so a swipe is measured from where the finger
-				// first landed.
+				// first landed; touchEnd starts there too, so the last touch's end point is not used.
 				if(Input.GetTouch(0).phase == TouchPhase.Began)
 				{
 					touchBegin = Input.GetTouch(0).position;
+					touchEnd = touchBegin;
 				}
 
 				else if(Input.GetTouch(0).phase == TouchPhase.Stationary || Input.GetTouch(0).phase == TouchPhase.Moved)

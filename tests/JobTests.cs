@@ -82,9 +82,12 @@ public class JobTests {
 		Play.Do("hold RightArrow 0.1");
 		Assert.True(ship.position.x > 1);
 		float x = ship.position.x;
-		Play.Do("swipe 300 400 100 400");
+		Play.Do("swipe 300 400 100 400", "wait 0.1");
 		Assert.True(ship.position.x < x);
 		x = ship.position.x;
+		// A tap after that swipe, elsewhere on the screen, does not move the ship.
+		Play.Do("swipe 400 400 400 400");
+		Assert.Equal(x, ship.position.x);
 		Play.Do("click CheckDir1 470 400", "wait 0.1");
 		Assert.True(ship.position.x > x);
 		Play.Do("hold RightArrow 2");
