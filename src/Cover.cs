@@ -206,8 +206,8 @@ public class Cover : MonoBehaviour
 
 		if (enemy != null)
 		{
-			// The shared row and column counters change as each enemy arrives, not by idx. Every
-			// fourth arrival after the first moves down a row by 3 units and resets the column, so
+			// The shared row and column counters change as each enemy starts to ease in. Every
+			// fourth one after the first moves down a row by 3 units and resets the column, so
 			// the slots run four per row, 3 units apart from x = -3.
 			if (idx % 4 == 0 && idx > 0)
 			{
@@ -216,6 +216,9 @@ public class Cover : MonoBehaviour
 			}
         
 			Vector3 endPos = new Vector3(baseX2 + offsetX1 * 3, baseY2, 20);
+			// The column is advanced as soon as it is taken, so an enemy that starts easing before
+			// the one ahead of it has arrived still takes the next slot.
+			offsetX1++;
         
 			float distance = Vector3.Distance(enemy.transform.position, endPos);
 			sum = 0;
@@ -239,9 +242,12 @@ public class Cover : MonoBehaviour
 
 			if (enemy != null) enemy.transform.rotation = Quaternion.identity;
 		}
-
-		// Runs even when the enemy was destroyed, so the next arrival still takes the next column.
-		offsetX1++;
+		else
+		{
+			// An enemy destroyed on the way still uses up its column, so the next one takes the
+			// next column.
+			offsetX1++;
+		}
 	}
 
 	void FireBullets()
