@@ -83,6 +83,11 @@ public class MainGame : MonoBehaviour {
 		l_message = (UILabel)lbl_message.GetComponent (typeof(UILabel));
 
 		bestScore = PlayerPrefs.GetInt ("BESTSCORE");
+		// These are static and outlive the scene, so a game started from the title again begins
+		// with no score, no shots and no bonus stage.
+		score = 0;
+		fireCnt = 0;
+		isBonusStage = false;
 
 		bg1 = Resources.Load ("Textures/bg_black") as Texture2D;
 		bg2 = Resources.Load ("Textures/space-03") as Texture2D;
@@ -990,6 +995,7 @@ public class MainGame : MonoBehaviour {
 		score = 0;
 		fighterCnt = 3;
 		totalDeadEnemies = 0;
+		fireCnt = 0;
 		StartCoroutine(FighterLaunch());
 		GetReady ();
 	}

@@ -274,6 +274,10 @@ public class JobTests {
 		Assert.Equal(32, seen.Count);
 		Play.Do("hold Escape 0.1");
 		Assert.Equal("Cover", Application.loadedLevelName);
+		// A game started from the title again begins with no score and no shots.
+		Assert.True(MainGame.score > 0 && MainGame.fireCnt > 0);
+		Play.Do("click PressStart", "wait 0.1");
+		Assert.Equal((0, 0), (MainGame.score, MainGame.fireCnt));
 	}
 
 	[Fact]
