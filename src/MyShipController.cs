@@ -130,17 +130,19 @@ public class MyShipController : MonoBehaviour {
 
 
 		// for key board controller
-		if(Input.GetKey(KeyCode.RightArrow)){
-			// Keys skip the isMoving check, so a held key starts a new move every frame.
+		// A held key starts a new move only when the last one has ended, as a swipe does. Keys
+		// start their moves together, so two held keys still move the ship diagonally.
+		bool isFree = isMoving == false;
+		if(Input.GetKey(KeyCode.RightArrow) && isFree){
 			this.StartCoroutine(MyShipMoves(1));
 		}
-		if(Input.GetKey(KeyCode.LeftArrow)){
+		if(Input.GetKey(KeyCode.LeftArrow) && isFree){
 			this.StartCoroutine(MyShipMoves(3));	
 		}
-		if (Input.GetKey (KeyCode.UpArrow)) {
+		if (Input.GetKey (KeyCode.UpArrow) && isFree) {
 			this.StartCoroutine(MyShipMoves(4));
 		}
-		if(Input.GetKey(KeyCode.DownArrow)){
+		if(Input.GetKey(KeyCode.DownArrow) && isFree){
 			this.StartCoroutine(MyShipMoves(2));
 		}
 

@@ -79,7 +79,7 @@ public class JobTests {
 		Assert.NotEqual(lit, light.enabled);
 		Play.Do("wait 0.5");
 		Assert.Equal(lit, light.enabled);
-		Play.Do("hold RightArrow 0.1");
+		Play.Do("hold RightArrow 0.3");
 		Assert.True(ship.position.x > 1);
 		float x = ship.position.x;
 		Play.Do("swipe 300 400 100 400", "wait 0.1");
@@ -93,7 +93,7 @@ public class JobTests {
 		Play.Do("hold RightArrow 2");
 		Assert.InRange(ship.position.x, 7.9f, 8.1f);
 		Assert.Equal(ship.position.x - 4.5f, camera.position.x, 2);
-		Play.Do("hold LeftArrow 0.5", "wait 3");
+		Play.Do("hold LeftArrow 1", "wait 3");
 		Assert.True(ship.position.x < 5);
 		Assert.Equal(0, camera.position.x, 2);
 	}
@@ -153,7 +153,7 @@ public class JobTests {
 		Assert.NotEmpty(shots);
 		// The diver, out of the ship's way and back at z = 22, has its own tag again.
 		GameObject diver = GameObject.FindGameObjectWithTag("MovingEnemy");
-		Play.Do("hold UpArrow 0.5");
+		Play.Do("hold DownArrow 0.5");
 		Play.Until(() => diver.transform.position.z > 21, 5);
 		Assert.Equal(diver.name == "alien(Clone)" ? "ALIEN" : "ENEMY", diver.tag);
 		alien.transform.position += new Vector3(0, 0, 3 - alien.transform.position.z);
