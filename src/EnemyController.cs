@@ -125,8 +125,7 @@ public class EnemyController : MonoBehaviour
 		isIndiAttacking = true;
 
 		// The retag means the LateUpdate checks, which look for ENEMY or ALIEN, no longer apply to
-		// this enemy while it dives; the tag it started with comes back when it reappears, even
-		// after a second dive that began during the first.
+		// this enemy while it dives; the tag it started with comes back when it reappears.
 		transform.tag = "MovingEnemy";
 		
 		// With the ship at z <= -3 no dive takes place, and the attack flag stays set, so
@@ -145,6 +144,9 @@ public class EnemyController : MonoBehaviour
 			while (true)
 			{
 				if (transform == null) break;
+				// A second dive that began during this one may have ended first; this one then
+				// stops too, so the enemy does not dive again with its own tag back.
+				if (!isIndiAttacking) break;
 				
 				if (transform.position.z <= -13.0f || transform.position.z <= destZ)
 				{
