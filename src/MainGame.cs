@@ -62,14 +62,14 @@ public class MainGame : MonoBehaviour {
 	float bSpeed = 30f;   // bonusgame
 
 	const int IN_BATTLE = 0;
-	const int DEAD_PLAYER = 1;
-	const int FIRE_PLAYER = 3;
+	public const int DEAD_PLAYER = 1;
+	public const int FIRE_PLAYER = 3;
 	const int HIT_ENEMY = 4;
 	const int LOSE_SIEGE = 6;
 	public static class STATE {
 		public const int ENEMY_EXPLODE = HIT_ENEMY, ENEMY_FLY = LOSE_SIEGE, ENEMY_INDI_ATTACK = 9;
 	}
-	public static int state = 0;
+	public static int state = IN_BATTLE;
 
 
 	//---------------------
@@ -126,10 +126,10 @@ public class MainGame : MonoBehaviour {
 			StartCoroutine (GameOverWin ());
 		}
 
-		// State 9 only triggers the warning. It is reset to IN_BATTLE at once so the warning
-		// starts once per signal.
-		if (state == 9) {
-			state = 0;
+		// ENEMY_INDI_ATTACK only triggers the warning. It is reset to IN_BATTLE at once so the
+		// warning starts once per signal.
+		if (state == STATE.ENEMY_INDI_ATTACK) {
+			state = IN_BATTLE;
 			if (!isGameOver)
 				StartCoroutine(DisplayEnemyClose());
 		}

@@ -453,11 +453,10 @@ public class MyShipController : MonoBehaviour {
 				Destroy(col.gameObject);
 
 				if(col.transform.tag == "BULLET2"){
-					// State 1 is set for a BULLET2 hit, and 3 for touching an enemy.
-					MainGame.state = 1;
+					MainGame.state = MainGame.DEAD_PLAYER;
 				}
 				else{
-					MainGame.state = 3;
+					MainGame.state = MainGame.FIRE_PLAYER;
 				}
 			}
 		}
