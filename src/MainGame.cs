@@ -15,11 +15,11 @@ public class MainGame : MonoBehaviour {
 	public static bool isEnemyAllBuilt;
 	public static bool isStageEnding;
 	int deadEnemyCnt;
-	int enemyCnt1;
+	int checkedDeadEnemyCnt;
 	int halfCnt;
 	int bestScore;
 	int totalDeadEnemies;
-	int enemyCnt13;
+	int stageEndingCnt;
 	float screenW, screenH;
 	bool isHitEnemyDeleting;
 	bool isLeaderboardPressed;
@@ -143,10 +143,10 @@ public class MainGame : MonoBehaviour {
 		if (isGameBegun && !isGameOver) {
 			// The enemy tags are rescanned only when the kill count has changed since the last
 			// frame, not on every GUI event.
-			if (deadEnemyCnt != enemyCnt1) {
-				enemyCnt1 = deadEnemyCnt;
+			if (deadEnemyCnt != checkedDeadEnemyCnt) {
+				checkedDeadEnemyCnt = deadEnemyCnt;
 				int cnt = CheckEnemies();
-				if (deadEnemyCnt > enemyCnt13) {
+				if (deadEnemyCnt > stageEndingCnt) {
 					isStageEnding = true;
 				}
 				// This is a second way to win: the whole wave is built and no tagged enemies are
@@ -894,7 +894,7 @@ public class MainGame : MonoBehaviour {
 		enemyCnt = enemys[level] * 2;
 		// This is the kill count beyond which isStageEnding is raised. For 32 enemies, 32 * 0.66 =
 		// 21.12, which truncates to 21, so the flag is set on the 22nd kill.
-		enemyCnt13 = (int)(enemyCnt * 0.66f);	
+		stageEndingCnt = (int)(enemyCnt * 0.66f);	
 		isStageEnding = false;
 		// Left builders spawn indices 0..halfCnt-1 and right builders spawn
 		// halfCnt..enemys[level]-1. The right formation coroutines subtract halfCnt so both sides
@@ -949,9 +949,9 @@ public class MainGame : MonoBehaviour {
 		// Enemy bullets that fall below y = -30 are removed here, since this scan is the only
 		// place they are cleaned up.
 		GameObject[] enemyBullets = GameObject.FindGameObjectsWithTag("BULLET2");
-		foreach (GameObject Bullent in enemyBullets) {
-			if(Bullent.transform.position.y < -30.0f)
-				Destroy (Bullent);
+		foreach (GameObject enemyBullet in enemyBullets) {
+			if(enemyBullet.transform.position.y < -30.0f)
+				Destroy (enemyBullet);
 		}
 
 		GameObject [] enemys = GameObject.FindGameObjectsWithTag("ENEMY");
