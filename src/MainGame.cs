@@ -797,7 +797,7 @@ public class MainGame : MonoBehaviour {
 			l_aliensKilled.text = totalDeadEnemies.ToString ();
 			// The hit rate uses run totals. For example, 30 kills from 60 shots gives 50%. It is 0
 			// before any shot, which avoids dividing by zero.
-			int per = fireCnt > 0 ? (int)((float)totalDeadEnemies / (float)fireCnt * 100f) : 0;
+			int per = fireCnt > 0 ? (int)((float)totalDeadEnemies / fireCnt * 100f) : 0;
 			l_percentHit.text = per + "%";
 		} 
 		else {
@@ -957,8 +957,7 @@ public class MainGame : MonoBehaviour {
 		GameObject [] enemys = GameObject.FindGameObjectsWithTag("ENEMY");
 		GameObject [] aliens = GameObject.FindGameObjectsWithTag("ALIEN");
 		GameObject [] movingEnemys = GameObject.FindGameObjectsWithTag("MovingEnemy");
-		int cnt = enemys.Length + aliens.Length + movingEnemys.Length;
-		return cnt;
+		return enemys.Length + aliens.Length + movingEnemys.Length;
 	}
 
 	//-----Play again button -----
