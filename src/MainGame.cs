@@ -21,7 +21,6 @@ public class MainGame : MonoBehaviour {
 	int totalDeadEnemies;
 	int stageEndingCnt;
 	float screenW, screenH;
-	bool isHitEnemyDeleting;
 	bool isLeaderboardPressed;
 	bool isEnemyClose;
 	int mode;
@@ -112,8 +111,7 @@ public class MainGame : MonoBehaviour {
 				StartCoroutine (GameOverLose(state));
 		}
 		else if (state == HIT_ENEMY) {													//4
-			if (!isHitEnemyDeleting)
-				StartCoroutine(EraseHitEnemy());
+			StartCoroutine(EraseHitEnemy());
 		}
 		else if (state == LOSE_SIEGE) {													//6
 			if (!isGameOver)
@@ -200,17 +198,15 @@ public class MainGame : MonoBehaviour {
 	//----- enemy hit -----
 	IEnumerator EraseHitEnemy() {
 		// State is reset first so Update does not start this coroutine again on the next frame.
-		// isHitEnemyDeleting is held only while the hit's tag and position are taken, so a hit in a
-		// later frame starts its own coroutine during the 0.5 s flame delay and keeps its own values.
+		// The hit's tag and position are taken at once, so a hit in a later frame starts its own
+		// coroutine during the 0.5 s flame delay and keeps its own values.
 		state = IN_BATTLE;
 
 		audio.PlayOneShot (enemyExplodes);
 
-		isHitEnemyDeleting = true;
 		string enemyTag = hitEnemyTag;
 		Vector3 enemyPos = hitEnemyPos;
 		GameObject mFlame = Instantiate (flame, enemyPos, Quaternion.identity) as GameObject;
-		isHitEnemyDeleting = false;
 		yield return new WaitForSeconds (0.5f);
 		Destroy (mFlame);
 
